@@ -381,7 +381,7 @@ namespace QuavaVo.QQ
             {
                 // Every UTF-8 byte is escaped, ASCII included, so "a" gives "%61" and "中" gives
                 // "%e4%b8%ad".
-                sb.Append(@"%" + Convert.ToString(byStr[i], 16));
+                sb.Append(@"%" + byStr[i].ToString("x2"));
             }
             return (sb.ToString());
         }

@@ -91,6 +91,7 @@ namespace QuavaVo.QQ.Tests
         {
             Assert.Equal("%61", GlobalConfig.UrlEncode("a"));
             Assert.Equal("%e4%b8%ad", GlobalConfig.UrlEncode("中"));
+            Assert.Equal("%61%09%62", GlobalConfig.UrlEncode("a\tb"));
         }
 
         [Fact]
