@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
+using QuavaVo.QQ.Stubs;
 using Xunit;
 
 namespace QuavaVo.QQ.Tests
@@ -67,6 +69,32 @@ namespace QuavaVo.QQ.Tests
                     Assert.Equal("GET||", reader.ReadToEnd());
                 using (StreamReader reader = new StreamReader(GlobalConfig.getStream(url + "send", "POST", "x=1")))
                     Assert.Equal("POST|x=1|sid=abc", reader.ReadToEnd());
+            }
+        }
+
+        [Fact]
+        public void QQConvertAsksTheServiceForAccounts()
+        {
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            string session = GlobalConfig.vfwebqq;
+            Dictionary<string, string> contacts = new Dictionary<string, string> { { "1001", "123456" }, { "1002", "654321" } };
+            using (ChatService service = new ChatService("token", contacts))
+            {
+                try
+                {
+                    WebRequest.DefaultWebProxy = new WebProxy(service.Address);
+                    GlobalConfig.vfwebqq = "token";
+                    Assert.Equal("123456", GlobalConfig.QQConvert("1001"));
+                    Assert.Equal("654321", GlobalConfig.QQConvert("1002"));
+                    Assert.Equal("", GlobalConfig.QQConvert("9999"));
+                    GlobalConfig.vfwebqq = "wrong";
+                    Assert.Equal("", GlobalConfig.QQConvert("1001"));
+                }
+                finally
+                {
+                    WebRequest.DefaultWebProxy = proxy;
+                    GlobalConfig.vfwebqq = session;
+                }
             }
         }
     }
