@@ -355,11 +355,10 @@ namespace QuavaVo.QQ
             {
                 int fPos = allStr.IndexOf(startStr);
                 if (fPos == -1) return "";
-                // With IsHead the search for endStr starts at the beginning of startStr, so endStr
-                // can match inside startStr itself. With both flags, "<b>hi</b>" cut by "<b>" and
-                // "</b>" is returned whole.
+                // endStr is searched for after startStr either way. With both flags, "<b>hi</b>"
+                // cut by "<b>" and "</b>" is returned whole.
                 if (!IsHead) fPos += startStr.Length;
-                int ePos = allStr.IndexOf(endStr, fPos);
+                int ePos = allStr.IndexOf(endStr, IsHead ? fPos + startStr.Length : fPos);
                 if (ePos == -1) return "";
                 if (IsFoot) ePos += endStr.Length;
                 str = allStr.Substring(fPos, ePos - fPos);
@@ -438,14 +437,14 @@ namespace QuavaVo.QQ
 
                 // Tries the longest hex prefix first, 4 digits down to 2, and appends the rest of
                 // the piece as plain text, so "0041bc" gives "A" plus "bc". If no prefix of 2 to 4
-                // digits parses, the whole piece is dropped.
+                // digits parses, the piece is kept as it is, "\u" included.
                 int K = (strText[i].Length > 4 ? 4 : strText[i].Length);
                 while (K >= 2)
                 {
                     try
                     {
                         _resultText = _resultText +
-                        System.Char.ConvertFromUtf32(Convert.ToInt32(strText[i].Substring(0, K), 16))
+                        System.Convert.ToChar(Convert.ToInt32(strText[i].Substring(0, K), 16))
                         + strText[i].Substring(K);
                     }
                     catch
@@ -455,6 +454,7 @@ namespace QuavaVo.QQ
                     }
                     break;
                 }
+                if (K < 2) _resultText += @"\u" + strText[i];
             }
             return _resultText;
         }
@@ -471,7 +471,7 @@ namespace QuavaVo.QQ
             String unicode = string.Empty;
             foreach (char one in charGB)
             {
-                unicode += @"\u" + Char.ConvertToUtf32(one.ToString(), 0).ToString("x");
+                unicode += @"\u" + ((int)one).ToString("x4");
             }
             return unicode;
         }

@@ -129,6 +129,8 @@ namespace QuavaVo.QQ.Tests
             Assert.Equal("Abc", GlobalConfig.ConvertToGB(@"\u0041bc"));
             Assert.Equal("123你好", GlobalConfig.ConvertUnicodeStringToChinese(@"123\u4f60\u597d"));
             Assert.Equal(@"\u4f60\u597d", GlobalConfig.ConvertToUnicode("你好"));
+            Assert.Equal(@"\ud83d\ude00", GlobalConfig.ConvertToUnicode("😀"));
+            Assert.Equal("😀", GlobalConfig.ConvertToGB(@"\ud83d\ude00"));
         }
     }
 }
