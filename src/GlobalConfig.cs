@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Net;
 using System.IO;
-using System.Runtime.CompilerServices;
 
 namespace QuavaVo.QQ
 {
@@ -111,7 +110,6 @@ namespace QuavaVo.QQ
         /// <param name="method">访问方法</param>
         /// <param name="data">发送参数</param>
         /// <returns>服务器返回字符串</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string getHtml(string url, string method, string data)
         {
             Uri oUrl = new Uri(url);
@@ -169,7 +167,6 @@ namespace QuavaVo.QQ
         /// <param name="method">访问方式</param>
         /// <param name="data">发送参数</param>
         /// <returns>响应流对象</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Stream getStream(string url, string method, string data)
         {
             Uri oUrl = new Uri(url);
@@ -211,7 +208,6 @@ namespace QuavaVo.QQ
         /// <param name="url">url地址</param>
         /// <param name="method">访问方式</param>
         /// <returns>响应流对象</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Stream getStream(string url, string method)
         {
             Uri oUrl = new Uri(url);
@@ -241,7 +237,6 @@ namespace QuavaVo.QQ
         /// <param name="startStr">开始字符串</param>
         /// <param name="endStr">结束字符串</param>
         /// <returns>原始字符串</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string SubStrByStartStrAndEndStr(string allStr, string startStr, string endStr)
         {
             string str = "";
@@ -267,7 +262,6 @@ namespace QuavaVo.QQ
         /// <param name="allStr">字符串</param>
         /// <param name="startStr">开始字符串</param>
         /// <returns>原始字符串</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string SubStrByStartStrAndEndStr(string allStr, string startStr)
         {
             string str = "";
@@ -288,7 +282,6 @@ namespace QuavaVo.QQ
         /// <param name="startStr">开始字符串</param>
         /// <param name="IsTrue">截掉最前端的字符串</param>
         /// <returns>原始字符串</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string SubStrByStartStrAndEndStr(string allStr, string startStr, bool IsTrue)
         {
             string str = "";
@@ -316,7 +309,6 @@ namespace QuavaVo.QQ
         /// <param name="endStr">结束字符串</param>
         /// <param name="IsTrue">截掉最前端和最尾端的字符串</param>
         /// <returns>原始字符串</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string SubStrByStartStrAndEndStr(string allStr, string startStr, string endStr, bool IsTrue)
         {
             string str = "";
@@ -347,7 +339,6 @@ namespace QuavaVo.QQ
         /// <param name="IsHead">指示是否截断开始字符串</param>
         /// <param name="IsFoot">指示是否截断结束字符串</param>
         /// <returns>原始字符串</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string SubStrByStartStrAndEndStr(string allStr, string startStr, string endStr, bool IsHead, bool IsFoot)
         {
             string str = "";
@@ -371,7 +362,6 @@ namespace QuavaVo.QQ
         /// </summary>
         /// <param name="str">要转换的字符串</param>
         /// <returns>转化完的字符串</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string UrlEncode(string str)
         {
             StringBuilder sb = new StringBuilder();
@@ -390,7 +380,6 @@ namespace QuavaVo.QQ
         /// </summary>
         /// <param name="number">QQ</param>
         /// <returns>对应的真实qq</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string QQConvert(string number)
         {
 
@@ -415,7 +404,6 @@ namespace QuavaVo.QQ
         /// </summary>
         /// <param name="unicodeString">带有\u表示的unicode</param>
         /// <returns>转化后的字符串</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string ConvertToGB(string unicodeString)
         {
             string unicode = unicodeString;
@@ -464,7 +452,6 @@ namespace QuavaVo.QQ
         /// </summary>
         /// <param name="strGB">中文字符串</param>
         /// <returns>转化后的字符串</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string ConvertToUnicode(string strGB)
         {
             char[] charGB = strGB.ToCharArray();
@@ -481,7 +468,6 @@ namespace QuavaVo.QQ
         /// </summary>
         /// <param name="unicodeString">Unicode字符串</param>
         /// <returns>中文字符串</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string ConvertUnicodeStringToChinese(string unicodeString)
         {
             if (String.IsNullOrEmpty(unicodeString))
@@ -507,7 +493,6 @@ namespace QuavaVo.QQ
         /// </summary>
         /// <param name="str">形如\u6211的字符串</param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static char ConverUnicodeStringToChar(string str)
         {
             char reschar = (char)0;
