@@ -197,9 +197,8 @@ namespace QuavaVo.QQ
             HttpWebResponse oResponse = (HttpWebResponse)oRequest.GetResponse();
            
             cookies.Add(oResponse.Cookies);
-            Stream resStrean = oResponse.GetResponseStream();           
             // The caller owns this stream. Closing it releases the response and its connection.
-            return resStrean;
+            return oResponse.GetResponseStream();
         }
 
         /// <summary>
@@ -226,8 +225,7 @@ namespace QuavaVo.QQ
             {
                 cookies.Add(cookie);
             }
-            Stream resStrean = oResponse.GetResponseStream();
-            return resStrean;
+            return oResponse.GetResponseStream();
         }
 
         /// <summary>
@@ -406,8 +404,7 @@ namespace QuavaVo.QQ
         /// <returns>转化后的字符串</returns>
         public static string ConvertToGB(string unicodeString)
         {
-            string unicode = unicodeString;
-            string[] strText = unicode.Split(new string[] { @"\u" }, StringSplitOptions.None);
+            string[] strText = unicodeString.Split(new string[] { @"\u" }, StringSplitOptions.None);
             string _resultText = string.Empty;
             for (int i = 0; i < strText.Length; i++)
             {
@@ -432,7 +429,7 @@ namespace QuavaVo.QQ
                     try
                     {
                         _resultText = _resultText +
-                        System.Convert.ToChar(Convert.ToInt32(strText[i].Substring(0, K), 16))
+                        Convert.ToChar(Convert.ToInt32(strText[i].Substring(0, K), 16))
                         + strText[i].Substring(K);
                     }
                     catch
@@ -495,9 +492,7 @@ namespace QuavaVo.QQ
         /// <returns></returns>
         private static char ConverUnicodeStringToChar(string str)
         {
-            char reschar = (char)0;
-            reschar = (char)int.Parse(str.Remove(0, 2), System.Globalization.NumberStyles.HexNumber);
-            return reschar;
+            return (char)int.Parse(str.Remove(0, 2), System.Globalization.NumberStyles.HexNumber);
         }
     }
 }
